@@ -20,6 +20,7 @@ public static class Scene
         new[] { typeof(SaveIcon) },
         new[] { typeof(Camera), typeof(MenuUICamera) },
         new[] { typeof(FastForwardArea) },
+        new[] { typeof(DungeonPopup) },
     };
 
     private const BindingFlags ALL_INSTANCE = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;

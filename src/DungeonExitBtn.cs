@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using DaburuTools;
+using TelrivanTools;
 
 public class DungeonExitBtn : MonoBehaviour
 {

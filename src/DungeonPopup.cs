@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using static DaburuTools.Utils;
+using static TelrivanTools.Utils;
 
 public class DungeonPopup : MonoBehaviour
 {

@@ -1,6 +1,6 @@
 using GoogleMobileAds.Api;
 using System;
-using DaburuTools.Utils;
+using static TelrivanTools.Utils;
 using UnityEngine;
 
 /// <summary>
