@@ -13,6 +13,7 @@ public static class Scene
     // Awake, so they are added first.
     private static readonly Type[][] ENTRIES =
     {
+        new[] { typeof(GameData) },
         new[] { typeof(AudioManager) },
         new[] { typeof(InformationPopup) },
         new[] { typeof(MenuInformationPopup) },
@@ -21,6 +22,7 @@ public static class Scene
         new[] { typeof(Camera), typeof(MenuUICamera) },
         new[] { typeof(FastForwardArea) },
         new[] { typeof(DungeonPopup) },
+        new[] { typeof(GoogleAdsManager) },
     };
 
     private const BindingFlags ALL_INSTANCE = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -33,6 +35,7 @@ public static class Scene
     public static void Build()
     {
         EngineLoop.Reset();
+        GoogleMobileAds.Api.RewardBasedVideoAd.ResetInstance();
         _components.Clear();
 
         List<GameObject> gameObjects = new List<GameObject>();
