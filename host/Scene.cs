@@ -23,6 +23,14 @@ public static class Scene
         new[] { typeof(FastForwardArea) },
         new[] { typeof(DungeonPopup) },
         new[] { typeof(GoogleAdsManager) },
+        new[] { typeof(Dungeon) },
+        new[] { typeof(MenuCanvas) },
+        new[] { typeof(GemShop) },
+        new[] { typeof(Queen) },
+        new[] { typeof(EvilPurpleOrb) },
+        new[] { typeof(VideoItemCanvas) },
+        new[] { typeof(GameOverCanvas) },
+        new[] { typeof(MeshRenderer), typeof(VideoItem) },
     };
 
     private const BindingFlags ALL_INSTANCE = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -55,6 +63,8 @@ public static class Scene
         {
             FillFields(_components[entry[entry.Length - 1]]);
         }
+        // The camera that films the queen's soul fits itself to the screen.
+        _components[typeof(ViewportHandler)] = Field<Camera>(_components[typeof(GameOverCanvas)], "_queenSoulCamera").gameObject.AddComponent<ViewportHandler>();
 
         foreach (GameObject gameObject in gameObjects)
         {

@@ -12,9 +12,15 @@ public class GameData : MonoBehaviour
     private const string NO_ADS_PURCHASED_KEY = "NO_ADS_PURCHASED";
 
     // The saved run, which the dungeon writes and game over deletes.
+    private const string RUN_FLOOR_NUM_KEY = "RUN_FLOOR_NUM";
+    private const string RUN_SCORE_KEY = "RUN_SCORE";
+    private const string RUN_MAX_COMBO_KEY = "RUN_MAX_COMBO";
+    private const string RUN_GEM_MULTIPLIER_KEY = "RUN_GEM_MULTIPLIER";
+    private const string RUN_IS_ENDLESS_MODE_KEY = "RUN_IS_ENDLESS_MODE";
+    private const string RUN_CAN_REVIVE_KEY = "RUN_CAN_REVIVE";
     private static readonly string[] PREVIOUS_RUN_KEYS =
     {
-        "RUN_FLOOR_NUM", "RUN_SCORE", "RUN_MAX_COMBO", "RUN_GEM_MULTIPLIER", "RUN_IS_ENDLESS_MODE", "RUN_CAN_REVIVE"
+        RUN_FLOOR_NUM_KEY, RUN_SCORE_KEY, RUN_MAX_COMBO_KEY, RUN_GEM_MULTIPLIER_KEY, RUN_IS_ENDLESS_MODE_KEY, RUN_CAN_REVIVE_KEY
     };
 
     private static GameData _instance = null;
@@ -68,6 +74,18 @@ public class GameData : MonoBehaviour
         PlayerPrefs.SetInt(PURIFICATION_TIER_KEY, SavedPlayerData.PurificationTier);
         PlayerPrefs.SetFloat(PURIFICATION_FILL_KEY, SavedPlayerData.PurificationFill);
         PlayerPrefs.SetInt(NO_ADS_PURCHASED_KEY, SavedPlayerData.NoAdsPurchased ? 1 : 0);
+        PlayerPrefs.Save();
+        SaveIcon.PopInSaveIcon();
+    }
+
+    public static void SavePreviousRunData(Dungeon inDungeon)
+    {
+        PlayerPrefs.SetInt(RUN_FLOOR_NUM_KEY, inDungeon.FloorNum);
+        PlayerPrefs.SetInt(RUN_SCORE_KEY, inDungeon.Score);
+        PlayerPrefs.SetInt(RUN_MAX_COMBO_KEY, inDungeon.MaxCombo);
+        PlayerPrefs.SetInt(RUN_GEM_MULTIPLIER_KEY, inDungeon.GemMultiplier);
+        PlayerPrefs.SetInt(RUN_IS_ENDLESS_MODE_KEY, inDungeon.IsEndlessMode ? 1 : 0);
+        PlayerPrefs.SetInt(RUN_CAN_REVIVE_KEY, inDungeon.CanRevive ? 1 : 0);
         PlayerPrefs.Save();
         SaveIcon.PopInSaveIcon();
     }

@@ -79,8 +79,8 @@ namespace UnityEngine
         public Coroutine StartCoroutine(System.Collections.IEnumerator inRoutine)
         {
             Coroutine coroutine = new Coroutine(this, inRoutine);
-            // Runs to its first yield at once, as the engine does.
-            if (EngineLoop.Step(coroutine))
+            // Runs to its first yield at once, as the engine does; a destroyed object runs none.
+            if (!_destroyed && EngineLoop.Step(coroutine))
             {
                 EngineLoop._coroutines.Add(coroutine);
             }
