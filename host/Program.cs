@@ -17,8 +17,6 @@ public static class Program
     private const float FRAME_TIME = 1f / 60f;
     private const BindingFlags ANY_MEMBER = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
 
-    private static Floor _floor;
-
     public static void Main()
     {
         Console.WriteLine(VersionClass.FullVersionStr);
@@ -55,7 +53,7 @@ public static class Program
         switch (inWords[0])
         {
             case "floor":
-                _floor = ReadFloor(inInput, inWords.Length > 1 && inWords[1] == "boss");
+                Scene.Get<Dungeon>().CurrentFloor = ReadFloor(inInput, inWords.Length > 1 && inWords[1] == "boss");
                 break;
             case "path":
                 PrintPath(ReadInt(inWords, 1), ReadInt(inWords, 2), ReadInt(inWords, 3), ReadInt(inWords, 4));
@@ -378,7 +376,7 @@ public static class Program
 
     private static void PrintPath(int inX1, int inY1, int inX2, int inY2)
     {
-        Floor floor = CurrentFloor();
+        Floor floor = Scene.Get<Dungeon>().CurrentFloor;
         LinkedList<Node> path = AStarManager.FindPath(NodeAt(floor, inX1, inY1), NodeAt(floor, inX2, inY2), floor, eMoveType.King);
         List<string> steps = new List<string>();
         if (path != null)
@@ -393,22 +391,13 @@ public static class Program
 
     private static void PrintMoves(int inX, int inY, string inEntity)
     {
-        Floor floor = CurrentFloor();
+        Floor floor = Scene.Get<Dungeon>().CurrentFloor;
         NodeAt(floor, inX, inY);
         eMoveEntity entity = inEntity == "player" ? eMoveEntity.Player
             : inEntity == "enemy" ? eMoveEntity.Enemy
             : throw new FormatException("player or enemy, not \"" + inEntity + "\"");
         Vector2Int[] moves = floor.GridStratergyForMoveType(eMoveType.King).CalcPossibleMoves(new Vector2Int(inX, inY), entity);
         Console.WriteLine("moves: " + (moves.Length > 0 ? string.Join(" ", moves) : "none"));
-    }
-
-    private static Floor CurrentFloor()
-    {
-        if (_floor == null)
-        {
-            throw new InvalidOperationException("no floor yet");
-        }
-        return _floor;
     }
 
     private static Node NodeAt(Floor inFloor, int inX, int inY)

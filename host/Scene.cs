@@ -31,6 +31,10 @@ public static class Scene
         new[] { typeof(VideoItemCanvas) },
         new[] { typeof(GameOverCanvas) },
         new[] { typeof(MeshRenderer), typeof(VideoItem) },
+        new[] { typeof(TileManager) },
+        new[] { typeof(Camera), typeof(DungeonCamera) },
+        new[] { typeof(Tutorial) },
+        new[] { typeof(DungeonExitBtn) },
     };
 
     private const BindingFlags ALL_INSTANCE = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -65,6 +69,12 @@ public static class Scene
         }
         // The camera that films the queen's soul fits itself to the screen.
         _components[typeof(ViewportHandler)] = Field<Camera>(_components[typeof(GameOverCanvas)], "_queenSoulCamera").gameObject.AddComponent<ViewportHandler>();
+        // Links a scene makes by hand: the exit button moves itself, and the tutorial measures its
+        // own canvas, which covers the screen.
+        FindField(typeof(DungeonExitBtn), "_rectTrans").SetValue(_components[typeof(DungeonExitBtn)], _components[typeof(DungeonExitBtn)].transform);
+        RectTransform tutorialCanvasRect = (RectTransform)Field<Canvas>(_components[typeof(Tutorial)], "_tutorialCanvas").transform;
+        tutorialCanvasRect.sizeDelta = new Vector2(Screen.width, Screen.height);
+        FindField(typeof(Tutorial), "_tutorialCanvasRect").SetValue(_components[typeof(Tutorial)], tutorialCanvasRect);
 
         foreach (GameObject gameObject in gameObjects)
         {

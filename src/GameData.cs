@@ -75,6 +75,7 @@ public class GameData : MonoBehaviour
         PlayerPrefs.SetFloat(PURIFICATION_FILL_KEY, SavedPlayerData.PurificationFill);
         PlayerPrefs.SetInt(NO_ADS_PURCHASED_KEY, SavedPlayerData.NoAdsPurchased ? 1 : 0);
         PlayerPrefs.Save();
+        Debug.Log("Player data saved: " + SavedPlayerData.Gems + " gems, purification tier " + SavedPlayerData.PurificationTier);
         SaveIcon.PopInSaveIcon();
     }
 
@@ -87,6 +88,7 @@ public class GameData : MonoBehaviour
         PlayerPrefs.SetInt(RUN_IS_ENDLESS_MODE_KEY, inDungeon.IsEndlessMode ? 1 : 0);
         PlayerPrefs.SetInt(RUN_CAN_REVIVE_KEY, inDungeon.CanRevive ? 1 : 0);
         PlayerPrefs.Save();
+        Debug.Log("Run saved: floor " + inDungeon.FloorNum + ", score " + inDungeon.Score);
         SaveIcon.PopInSaveIcon();
     }
 

@@ -34,7 +34,8 @@ public class Dungeon : MonoBehaviour
         GemMultiplier = 1;
         IsEndlessMode = inIsEndlessMode;
         CanRevive = true;
-        CurrentFloor = new Floor(new Floor.eTileState[5, 5], false);
+        RunData tutorialRunData = Tutorial.GetTutorialRunData();
+        CurrentFloor = new Floor(tutorialRunData.TileStates, tutorialRunData.IsBossFloor);
     }
 
     /// <summary>

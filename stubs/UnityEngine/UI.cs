@@ -15,7 +15,7 @@ namespace UnityEngine.UI
 
         public override string ToString()
         {
-            return GetType().Name + (enabled ? " enabled" : " disabled") + " alpha " + Mathf.Str(color.a) + (raycastTarget ? " takes raycasts" : "");
+            return GetType().Name + (enabled ? " enabled" : " disabled") + " at " + rectTransform.anchoredPosition + " alpha " + Mathf.Str(color.a) + (raycastTarget ? " takes raycasts" : "");
         }
     }
 
