@@ -110,51 +110,66 @@ namespace TelrivanTools
         }
     }
 
-    public class ImageAlphaToAction : TimedAction
+    /// <summary>
+    /// Fades an alpha from where it stands when the action starts.
+    /// </summary>
+    public abstract class AlphaToAction : TimedAction
     {
-        private readonly Image _image;
         private readonly float _alpha;
         private float _startAlpha;
 
-        public ImageAlphaToAction(Image inImage, float inAlpha, float inDuration) : base(inDuration, null)
+        protected AlphaToAction(float inAlpha, float inDuration) : base(inDuration, null)
         {
-            _image = inImage;
             _alpha = inAlpha;
         }
 
+        protected abstract float Alpha { get; set; }
+
         protected override void OnStart()
         {
-            _startAlpha = _image.color.a;
+            _startAlpha = Alpha;
         }
 
         protected override void Apply(float inProgress)
         {
-            Color color = _image.color;
-            color.a = Lerp(_startAlpha, _alpha, inProgress);
-            _image.color = color;
+            Alpha = Lerp(_startAlpha, _alpha, inProgress);
         }
     }
 
-    public class CanvasGroupAlphaToAction : TimedAction
+    public class ImageAlphaToAction : AlphaToAction
+    {
+        private readonly Image _image;
+
+        public ImageAlphaToAction(Image inImage, float inAlpha, float inDuration) : base(inAlpha, inDuration)
+        {
+            _image = inImage;
+        }
+
+        protected override float Alpha
+        {
+            get { return _image.color.a; }
+            set
+            {
+                Color color = _image.color;
+                color.a = value;
+                _image.color = color;
+            }
+        }
+    }
+
+    public class CanvasGroupAlphaToAction : AlphaToAction
     {
         private readonly CanvasGroup _canvasGroup;
-        private readonly float _alpha;
-        private float _startAlpha;
 
-        public CanvasGroupAlphaToAction(CanvasGroup inCanvasGroup, float inAlpha, float inDuration) : base(inDuration, null)
+        public CanvasGroupAlphaToAction(CanvasGroup inCanvasGroup, float inAlpha, float inDuration) : base(inAlpha, inDuration)
         {
             _canvasGroup = inCanvasGroup;
-            _alpha = inAlpha;
         }
 
-        protected override void OnStart()
+        protected override float Alpha
         {
-            _startAlpha = _canvasGroup.alpha;
-        }
-
-        protected override void Apply(float inProgress)
-        {
-            _canvasGroup.alpha = Lerp(_startAlpha, _alpha, inProgress);
+            get { return _canvasGroup.alpha; }
+            set { _canvasGroup.alpha = value; }
         }
     }
 
