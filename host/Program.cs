@@ -14,7 +14,6 @@ using UnityEngine.UI;
 /// </summary>
 public static class Program
 {
-    private const float FRAME_TIME = 1f / 60f;
     private const BindingFlags ANY_MEMBER = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
 
     public static void Main()
@@ -62,17 +61,14 @@ public static class Program
                 PrintMoves(ReadInt(inWords, 1), ReadInt(inWords, 2), Word(inWords, 3));
                 break;
             case "wait":
-                for (int frames = (int)Math.Round(ReadFloat(inWords, 1) * 60f); frames > 0; frames--)
-                {
-                    EngineLoop.RunFrame(FRAME_TIME);
-                }
+                Scene.Wait(ReadFloat(inWords, 1));
                 break;
             case "click":
                 Click(Word(inWords, 1));
                 break;
             case "key":
                 EngineLoop.ReleaseKey((KeyCode)ReadValue(Word(inWords, 1), typeof(KeyCode)));
-                EngineLoop.RunFrame(FRAME_TIME);
+                EngineLoop.RunFrame(Scene.FRAME_TIME);
                 break;
             case "touch":
                 Touch(Word(inWords, 1), ReadFloat(inWords, 2), ReadFloat(inWords, 3));

@@ -37,6 +37,7 @@ public static class Scene
         new[] { typeof(DungeonExitBtn) },
     };
 
+    public const float FRAME_TIME = 1f / 60f;
     private const BindingFlags ALL_INSTANCE = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
     private static readonly Dictionary<Type, Component> _components = new Dictionary<Type, Component>();
@@ -79,6 +80,17 @@ public static class Scene
         foreach (GameObject gameObject in gameObjects)
         {
             gameObject.SetActive(true);
+        }
+    }
+
+    /// <summary>
+    /// Runs frames of 1/60 s for that many seconds.
+    /// </summary>
+    public static void Wait(float inSeconds)
+    {
+        for (int frames = (int)Math.Round(inSeconds * 60f); frames > 0; frames--)
+        {
+            EngineLoop.RunFrame(FRAME_TIME);
         }
     }
 

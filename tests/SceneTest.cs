@@ -14,10 +14,7 @@ public abstract class SceneTest
 
     protected static void Wait(float inSeconds)
     {
-        for (int frames = (int)System.Math.Round(inSeconds * 60f); frames > 0; frames--)
-        {
-            EngineLoop.RunFrame(1f / 60f);
-        }
+        Scene.Wait(inSeconds);
     }
 
     protected static T Field<T>(object inOwner, string inFieldName)
