@@ -235,6 +235,10 @@ public static class Program
             string name = field.Name.StartsWith("<") ? field.Name.Substring(1, field.Name.IndexOf('>') - 1) : field.Name;
             Console.WriteLine("  " + name + ": " + Describe(field.GetValue(field.IsStatic ? null : component)));
         }
+        if (component != null)
+        {
+            Console.WriteLine("  transform: " + component.transform);
+        }
     }
 
     private static string Describe(object inValue)
@@ -271,15 +275,7 @@ public static class Program
 
     private static Type ReadType(string inName)
     {
-        foreach (Assembly assembly in new[] { typeof(Floor).Assembly, typeof(GameObject).Assembly })
-        {
-            Type type = assembly.GetType(inName) ?? assembly.GetType("UnityEngine." + inName);
-            if (type != null)
-            {
-                return type;
-            }
-        }
-        throw new ArgumentException("no type " + inName);
+        return typeof(Floor).Assembly.GetType(inName) ?? throw new ArgumentException("no type " + inName);
     }
 
     /// <summary>

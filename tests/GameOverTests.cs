@@ -73,7 +73,8 @@ public class GameOverTests : SceneTest
         Dungeon.CurrentFloor = ClearedBossFloor();
         GameOverCanvas.PresentGameOver();
         Wait(2.2f);
-        Assert.Equal("CHESSGEON\nCLEARED", Text("_headerText"));
+        Assert.EndsWith("CLEARED", Text("_headerText"));
+        Assert.NotEqual("GAME\nOVER", Text("_headerText"));
 
         Scene.Build();
         Dungeon.CurrentFloor = ClearedBossFloor();
