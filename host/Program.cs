@@ -394,7 +394,7 @@ public static class Program
 
     private static Node NodeAt(Floor inFloor, int inX, int inY)
     {
-        if (inX < 0 || inY < 0 || inX >= inFloor.Nodes.GetLength(0) || inY >= inFloor.Nodes.GetLength(1))
+        if (!inFloor.IsOnFloor(new Vector2Int(inX, inY)))
         {
             throw new ArgumentException("tile (" + inX + "," + inY + ") is off the floor");
         }

@@ -98,7 +98,7 @@ public class Floor
         }
     }
 
-    private bool IsOnFloor(Vector2Int inPos)
+    public bool IsOnFloor(Vector2Int inPos)
     {
         return inPos.x >= 0 && inPos.y >= 0 && inPos.x < _sizeX && inPos.y < _sizeY;
     }

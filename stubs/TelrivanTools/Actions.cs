@@ -91,12 +91,6 @@ namespace TelrivanTools
         }
 
         protected abstract void Apply(float inProgress);
-
-        // Exact at both ends, and unclamped between.
-        protected static float Lerp(float inFrom, float inTo, float inProgress)
-        {
-            return inFrom * (1f - inProgress) + inTo * inProgress;
-        }
     }
 
     public class DelayAction : TimedAction
@@ -132,7 +126,7 @@ namespace TelrivanTools
 
         protected override void Apply(float inProgress)
         {
-            Alpha = Lerp(_startAlpha, _alpha, inProgress);
+            Alpha = Mathf.LerpUnclamped(_startAlpha, _alpha, inProgress);
         }
     }
 
@@ -192,7 +186,7 @@ namespace TelrivanTools
 
         protected override void Apply(float inProgress)
         {
-            _rectTransform.anchoredPosition = new Vector2(Lerp(_startPosition.x, _position.x, inProgress), Lerp(_startPosition.y, _position.y, inProgress));
+            _rectTransform.anchoredPosition = Vector2.LerpUnclamped(_startPosition, _position, inProgress);
         }
     }
 
@@ -215,7 +209,7 @@ namespace TelrivanTools
 
         protected override void Apply(float inProgress)
         {
-            _transform.localScale = new Vector3(Lerp(_startScale.x, _scale.x, inProgress), Lerp(_startScale.y, _scale.y, inProgress), Lerp(_startScale.z, _scale.z, inProgress));
+            _transform.localScale = new Vector3(Mathf.LerpUnclamped(_startScale.x, _scale.x, inProgress), Mathf.LerpUnclamped(_startScale.y, _scale.y, inProgress), Mathf.LerpUnclamped(_startScale.z, _scale.z, inProgress));
         }
     }
 

@@ -26,9 +26,10 @@ namespace UnityEngine
             return LerpUnclamped(inA, inB, Clamp01(inT));
         }
 
+        // Exact at both ends.
         public static float LerpUnclamped(float inA, float inB, float inT)
         {
-            return inA + (inB - inA) * inT;
+            return inA * (1f - inT) + inB * inT;
         }
 
         // The stand-in's own: how its ToString lines write a float.
