@@ -486,7 +486,7 @@ public class GameOverCanvas : MonoBehaviour
 				// The arrow bobs up to 20 units above its rest position and returns there when the
 				// count-up ends.
 				newArrowAnchor.y = arrowOriginAnchor.y + (_gemConversionArrowAnimCurveY.Evaluate( t ) * 20.0f);
-				newArrowAnchor.x = arrowOriginAnchor.x + (Random.Range( -10.0f, 10.0f ) * _gemConversionArrowAnimCurveY.Evaluate( t ));
+				newArrowAnchor.x = arrowOriginAnchor.x + (Random.Range( -10.0f, 10.0f ) * _gemConversionArrowAnimCurveX.Evaluate( t ));
 				_gemConversionArrowRectTransform.anchoredPosition = newArrowAnchor;
 
 				timer += Time.deltaTime;
@@ -546,7 +546,7 @@ public class GameOverCanvas : MonoBehaviour
 			_queenSoulEndlessDimissBtn.onClick.RemoveAllListeners();
 
 			// A new render texture matching the raw image's size is made for each visit. It is
-			// released after the panel fades out in TransitionToActionPanel.
+			// released and destroyed after the panel fades out in TransitionToActionPanel.
 			_queenSoulRenTex = new RenderTexture(
 				(int) _queenSoulRawImage.rectTransform.sizeDelta.x,
 				(int) _queenSoulRawImage.rectTransform.sizeDelta.y,
@@ -826,9 +826,9 @@ public class GameOverCanvas : MonoBehaviour
 		_queenSoulCanvasGrp.interactable = false;
 		MoveToAnchoredPosAction queenSoulMoveOut = new MoveToAnchoredPosAction( _queenSoulRectTransform, OUTGOING_ANCHORED_POS + QUEEN_SOUL_Y_OFFSET, 0.4f, Utils.CurveSmoothStep );
 		CanvasGroupAlphaToAction queenSoulFadeOut = new CanvasGroupAlphaToAction( _queenSoulCanvasGrp, 0.0f, 0.4f );
-		// The texture is released only after the fade, so the panel is not blank while fading. It
-		// is checked again inside because the callback runs later. It is null when the
-		// purification screen was skipped.
+		// The texture is released and destroyed only after the fade, so the panel is not blank
+		// while fading. It is checked again inside because the callback runs later. It is null
+		// when the purification screen was skipped.
 		if( _queenSoulRenTex != null && _queenSoulRenTex.IsCreated() )
 		{
 			queenSoulFadeOut.OnActionFinish += () =>
@@ -838,6 +838,7 @@ public class GameOverCanvas : MonoBehaviour
 				if( _queenSoulRenTex != null && _queenSoulRenTex.IsCreated() )
 				{
 					_queenSoulRenTex.Release();
+					Destroy( _queenSoulRenTex );
 				}
 			};
 		}

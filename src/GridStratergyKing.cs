@@ -30,8 +30,9 @@ public class GridStratergyKing : GridStratergy {
 	
 	public override int HeuristicEstimatedCost(Node _curNode, Node _goalNode, Node _startNode)
 	{
-		// Manhattan distance. For example, from (1,2) to (4,0) this gives 3 + 2 = 5.
-		return Mathf.Abs(_curNode.PosX - _goalNode.PosX) + Mathf.Abs(_curNode.PosY - _goalNode.PosY);
+		// The larger of the two offsets, as a diagonal step also costs 1. For example, from (1,2)
+		// to (4,0) this gives 3.
+		return Mathf.Max(Mathf.Abs(_curNode.PosX - _goalNode.PosX), Mathf.Abs(_curNode.PosY - _goalNode.PosY));
 	}
 	
 	/// <summary>

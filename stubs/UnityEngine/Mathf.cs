@@ -16,6 +16,11 @@ namespace UnityEngine
             return System.Math.Abs(inValue);
         }
 
+        public static int Max(int inA, int inB)
+        {
+            return System.Math.Max(inA, inB);
+        }
+
         public static float Clamp01(float inValue)
         {
             return inValue < 0f ? 0f : inValue > 1f ? 1f : inValue;
