@@ -292,8 +292,7 @@ public class DungeonPopup : MonoBehaviour
 
 		_instance._middlePopupIsFadingOut = true;
 
-		var i = _instance._middlePopupCanvasGrp.alpha;
-		_instance._middlePopupFadeFromValue = i;
+		_instance._middlePopupFadeFromValue = _instance._middlePopupCanvasGrp.alpha;
 	}
 
 	// CONFIRMATION POPUP FUNCTIONS ____________________________________________

@@ -366,7 +366,6 @@ public class Tutorial : MonoBehaviour
     /// </summary>
     private void RaycastBlockerSurround(RectTransform inTarget)
     {
-        Vector3 targetPos = inTarget.position;
         float targetWidth = inTarget.rect.width * 0.5f;
         float targeHeight = inTarget.rect.height * 0.5f;
         float blockerWidth = _leftBlocker.rect.width * 0.5f;
