@@ -477,8 +477,8 @@ public class GameOverCanvas : MonoBehaviour
 				// The int casts truncate. With a score of 1000 at t = 0.5 this shows 500, and the
 				// last frame stays below the target because the timer stops short of 2 s. The
 				// exact values are written after the loop.
-				curScore = (int) Mathf.Lerp( (float) startingScore, (float) targetScore, t );
-				curGem = (int) Mathf.Lerp( (float) startingGem, (float) targetGem, t );
+				curScore = (int) Mathf.Lerp( startingScore, targetScore, t );
+				curGem = (int) Mathf.Lerp( startingGem, targetGem, t );
 
 				_gemConversionScoreText.text = ChessgeonUtils.FormatScoreString( curScore );
 				_gemConversionGemText.text = ChessgeonUtils.FormatGemString( curGem );
