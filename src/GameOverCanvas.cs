@@ -519,7 +519,7 @@ public class GameOverCanvas : MonoBehaviour
 
 		// The purification screen appears only after a boss win while the soul is below tier 4.
 		// Tier 4 is the last tier and hides the orb.
-		if( _dungeon.CurrentFloor.CheckBossDefeated && GameData.SavedPlayerData.PurificationTier < 4 )
+		if( _dungeon.CurrentFloor.CheckBossDefeated && GameData.SavedPlayerData.PurificationTier < PlayerData.MAX_PURIFICATION_TIER )
 		{
 			CheckMultiPurifyBtnInteractability();
 
@@ -729,7 +729,7 @@ public class GameOverCanvas : MonoBehaviour
 			// Within one tier, or when reaching tier 4, the bar moves straight to the target over
 			// 2 s. Otherwise it fills to full in the first second, then switches tier and fills
 			// from empty to the target in the second. Both halves rescale t to run 0..1.
-			if( startFillTier == targetFillTier || targetFillTier == 4 )
+			if( startFillTier == targetFillTier || targetFillTier == PlayerData.MAX_PURIFICATION_TIER )
 			{
 				SetPurifyingFill( Mathf.Lerp( startFillValue, targetFillValue, fillAnimCurve.Evaluate( t ) ) );
 			}
@@ -755,7 +755,7 @@ public class GameOverCanvas : MonoBehaviour
 		// A local captured by the dismiss lambda. The coroutine below polls it until the
 		// endless-unlock panel has fully slid out.
 		bool canProceedPastEndlessUnlock = false;
-		if( targetFillTier == 4 )
+		if( targetFillTier == PlayerData.MAX_PURIFICATION_TIER )
 		{
 			SetQueenSoulPurificationTier( targetFillTier );
 
