@@ -24,7 +24,7 @@ public class DungeonPopup : MonoBehaviour
     private float _middlePopupFadeOutDuration;
     private float _middlePopupFadeOutTimer;
     private float _middlePopupFadeFromValue;
-    private float _middlePopoupDropdownDuration;
+    private float _middlePopupDropdownDuration;
     private float _middlePopupDropdownTimer;
 
     private AnimationCurve _middlePopupFadeInCurveType = CurveInverseExponential;
@@ -165,10 +165,10 @@ public class DungeonPopup : MonoBehaviour
 			// LerpUnclamped is needed because the bobber curve overshoots to 1.05 and dips to
 			// 0.95. With a start y of 0 and a target of 650, y passes 682.5 at 60% of the drop and
 			// 617.5 at 80%, then settles at 650. A clamped Lerp would cut off the overshoot.
-			var mappedYPos = Mathf.LerpUnclamped(_middlePopupInitialPos.y, _middlePopupDropdownDesiredPos.y, _middlePopupCurveBobber.Evaluate(_middlePopupDropdownTimer / _middlePopoupDropdownDuration));
+			var mappedYPos = Mathf.LerpUnclamped(_middlePopupInitialPos.y, _middlePopupDropdownDesiredPos.y, _middlePopupCurveBobber.Evaluate(_middlePopupDropdownTimer / _middlePopupDropdownDuration));
 			_middlePopupRectTransform.transform.localPosition = new Vector3(_middlePopupInitialPos.x, mappedYPos, _middlePopupInitialPos.z);
 
-			if (_middlePopupDropdownTimer >= _middlePopoupDropdownDuration)
+			if (_middlePopupDropdownTimer >= _middlePopupDropdownDuration)
 			{
 				_middlePopupIsDroppingDown = false;
 				_middlePopupDropdownTimer = 0;
@@ -260,7 +260,7 @@ public class DungeonPopup : MonoBehaviour
 
 		_instance._middlePopupIsDroppingDown = true;
 		_instance._middlePopupDropdownTimer = 0;
-		_instance._middlePopoupDropdownDuration = inDropdownDuration;
+		_instance._middlePopupDropdownDuration = inDropdownDuration;
 
 		_instance._middlePopupDropdownDesiredPos = new Vector3(_instance._middlePopupInitialPos.x, inDropdownFinalYPos, _instance._middlePopupInitialPos.z);
 		_instance._middlePopupIsPersistent = inPersistent;

@@ -367,7 +367,7 @@ public class Tutorial : MonoBehaviour
     private void RaycastBlockerSurround(RectTransform inTarget)
     {
         float targetWidth = inTarget.rect.width * 0.5f;
-        float targeHeight = inTarget.rect.height * 0.5f;
+        float targetHeight = inTarget.rect.height * 0.5f;
         float blockerWidth = _leftBlocker.rect.width * 0.5f;
         float blockerHeight = _topBlocker.rect.height * 0.5f;
 
@@ -375,13 +375,13 @@ public class Tutorial : MonoBehaviour
         _leftBlocker.anchoredPosition -= new Vector2(targetWidth + blockerWidth, 0f);
 
         _topBlocker.position = inTarget.position;
-        _topBlocker.anchoredPosition += new Vector2(0f, targeHeight + blockerHeight);
+        _topBlocker.anchoredPosition += new Vector2(0f, targetHeight + blockerHeight);
 
         _rightBlocker.position = inTarget.position;
         _rightBlocker.anchoredPosition += new Vector2(targetWidth + blockerWidth, 0f);
 
         _downBlocker.position = inTarget.position;
-        _downBlocker.anchoredPosition -= new Vector2(0f, targeHeight + blockerHeight);
+        _downBlocker.anchoredPosition -= new Vector2(0f, targetHeight + blockerHeight);
     }
 
     private void ShowTapIndicator(bool inShow)
@@ -429,9 +429,9 @@ public class Tutorial : MonoBehaviour
             // 1, then another 0.6 s hold, about 1.22 s per cycle.
             ImageAlphaToAction downFade = new ImageAlphaToAction(_tapIndicatorEffect, 0, 0.01f);
             DelayAction downDelay = new DelayAction(0.6f);
-            ImageAlphaToAction upFase = new ImageAlphaToAction(_tapIndicatorEffect, 1, 0.01f);
-            DelayAction uiDelay = new DelayAction(0.6f);
-            ActionSequence blink = new ActionSequence(downFade, downDelay, upFase, uiDelay);
+            ImageAlphaToAction upFade = new ImageAlphaToAction(_tapIndicatorEffect, 1, 0.01f);
+            DelayAction upDelay = new DelayAction(0.6f);
+            ActionSequence blink = new ActionSequence(downFade, downDelay, upFade, upDelay);
             blink.OnActionFinish += () =>
             {
                 _isReadyToBlink = true;
